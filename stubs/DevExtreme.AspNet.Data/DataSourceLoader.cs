@@ -45,7 +45,8 @@ namespace DevExtreme.AspNet.Data
         public static LoadResult Load<T>(IEnumerable<T> source, DataSourceLoadOptionsBase options)
         {
             var filter = options.Filter;
-            var list = filter == null ? source : source.Where(item => Matches(item!, filter.Value));
+            // Filtered once, so that counting and paging do not run the filter again.
+            IEnumerable<T> list = filter == null ? source : source.Where(item => Matches(item!, filter.Value)).ToList();
             var result = new LoadResult();
             if (options.RequireTotalCount)
             {
