@@ -73,6 +73,22 @@ namespace Tests
                 Assert.Equal("next", await Call(Middleware, "/api/items", "?key=config-key"));
                 Assert.Equal("next", await Call(Middleware, "/api/items", "?key=default-key"));
                 Assert.Equal("next", await Call(Middleware, "/"));
+
+                // Requests that come together while the key set is first built each find the whole set.
+                for (var round = 0; round < 1000; round++)
+                {
+                    ApiMultipleUserKeyValidatorsMiddleware._apiKey = null;
+                    var started = 0;
+                    var answers = await Task.WhenAll(Enumerable.Range(0, 2).Select(_ => Task.Run(() =>
+                    {
+                        Interlocked.Increment(ref started);
+                        while (Volatile.Read(ref started) < 2)
+                        {
+                        }
+                        return Call(Middleware, "/api/items", "?key=config-key");
+                    })));
+                    Assert.All(answers, answer => Assert.Equal("next", answer));
+                }
             }
             finally
             {

@@ -31,16 +31,17 @@ namespace zenvavo.WebHelper.Middleware
             {
                 if (_apiKey == null)
                 {
-                    _apiKey = new HashSet<string>(DefaultApiKeys);
+                    // Filled before it is shared, so a request that comes meanwhile never sees a part of it.
+                    var apiKey = new HashSet<string>(DefaultApiKeys);
                     foreach (var value in 
                         _configuration.
                             GetSection("AppConfiguration").
                             GetSection("ApiKeys").GetChildren().
                             Select(c => c.Value ?? "").ToArray())
                     {
-                        _apiKey.Add(value);
+                        apiKey.Add(value);
                     }
-                    
+                    _apiKey = apiKey;
                 }
 
                 return _apiKey;
