@@ -37,7 +37,7 @@ namespace zenvavo.WebHelper.Middleware
                         _configuration.
                             GetSection("AppConfiguration").
                             GetSection("ApiKeys").GetChildren().
-                            Select(c => c.Value ?? "").ToArray())
+                            Select(c => c.Value ?? ""))
                     {
                         apiKey.Add(value);
                     }
@@ -76,7 +76,7 @@ namespace zenvavo.WebHelper.Middleware
                 var userApiKey = context.Request.Query["key"].ToString();
 
                 // Check to see if the user key is a valid key or not.
-                if (ApiKeys?.Contains(userApiKey) == false)
+                if (!ApiKeys.Contains(userApiKey))
                 {
                     context.Response.StatusCode = 401;
 
