@@ -64,7 +64,7 @@ namespace zenvavo.WebHelper.Middleware
                 // Check to see if the Key is in the request or not.
                 if (!context.Request.Query.ContainsKey("key"))
                 {
-                    context.Response.StatusCode = 400;
+                    context.Response.StatusCode = StatusCodes.Status400BadRequest;
 
                     // A missing "key" parameter gives 400; a present but unknown one gives 401.
                     await context.Response.WriteAsync("User Key is missing");
@@ -78,7 +78,7 @@ namespace zenvavo.WebHelper.Middleware
                 // Check to see if the user key is a valid key or not.
                 if (!ApiKeys.Contains(userApiKey))
                 {
-                    context.Response.StatusCode = 401;
+                    context.Response.StatusCode = StatusCodes.Status401Unauthorized;
 
                     await context.Response.WriteAsync("Invalid Key");
 

@@ -58,7 +58,7 @@ namespace zenvavo.WebHelper.Middleware
                 // Check to see if the Key is in the request or not.
                 if (!context.Request.Query.ContainsKey("key"))
                 {
-                    context.Response.StatusCode = 400;
+                    context.Response.StatusCode = StatusCodes.Status400BadRequest;
 
                     await context.Response.WriteAsync("User Key is missing");
 
@@ -71,7 +71,7 @@ namespace zenvavo.WebHelper.Middleware
                 // Check to see if the user key is a valid key or not.
                 if (!userApiKey.Equals(ApiKey))
                 {
-                    context.Response.StatusCode = 401;
+                    context.Response.StatusCode = StatusCodes.Status401Unauthorized;
 
                     await context.Response.WriteAsync("Invalid Key");
 

@@ -38,7 +38,7 @@ namespace zenvavo.WebHelper.Middleware
         private static async Task HandleExceptionAsync(HttpContext context, Exception exception)
         {
             context.Response.ContentType = "application/json";
-            context.Response.StatusCode = 500;
+            context.Response.StatusCode = StatusCodes.Status500InternalServerError;
             // Output looks like {"StatusCode":500,"Message":"Internal Server Error"}.
             await context.Response.WriteAsync(new ErrorDetails()
             {
