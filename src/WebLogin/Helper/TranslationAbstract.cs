@@ -7,7 +7,7 @@ namespace zenvavo.WebLogin.Helper
             Russian,
             English
         }
-        protected readonly Dictionary<(Language @language, string @string), string> _values = new();
+        protected readonly Dictionary<(Language language, string @string), string> _values = new();
         protected TranslationAbstract(Language language)
         {
             SelectedLanguage = language;
